@@ -35,7 +35,7 @@ namespace GarroVan
         void Instance_PreDownload(object sender, EventArgs e)
         {
             FTHelper.Instance.Downbytes = 0;
-            progressBar1.Value = 0;
+            this.Invoke(new MethodInvoker(() => progressBar1.Value = 0));
         }
 
         void Instance_DownloadComplete(object sender, EventArgs e)
@@ -59,12 +59,15 @@ namespace GarroVan
             int i = 1;
             foreach (UpdateFile file in Comm.listc)
             {
-                lblFileName.Text = "正在下载：" + file.path;
-                lblstatus.Text="当前状态:正在下载" + i+" / "+Comm.listc.Count;
+                this.Invoke(new MethodInvoker(() =>
+                {
+                    lblFileName.Text = "正在下载：" + file.path;
+                    lblstatus.Text="当前状态:正在下载" + i+" / "+Comm.listc.Count;
+                }));
                 FTHelper.Instance.Download(Comm.infoRemote.RemoteDir+file.path, Comm.root+"\\update\\");
                 i++;
             }
-            UpdateStep2();
+            this.Invoke(new MethodInvoker(UpdateStep2));
             
         }
 
@@ -80,9 +83,12 @@ namespace GarroVan
         /// <param name="e"></param>
         void ft_DownloadProcessing(object sender, EventArgs e)
         {
-            progressBar1.Value = Convert.ToInt32(FTHelper.Instance.Downbytes * 100 / FTHelper.Instance.AllBytes);
-            lblRate.Text = "进度:" + float.Parse((FTHelper.Instance.Downbytes * 100 / FTHelper.Instance.AllBytes).ToString()) + "%";
-            lblNum.Text = (FTHelper.Instance.Downbytes / 1024).ToString("n") + "KB/" + (FTHelper.Instance.AllBytes / 1024).ToString("n") + "KB";
+            this.Invoke(new MethodInvoker(() =>
+            {
+                progressBar1.Value = Convert.ToInt32(FTHelper.Instance.Downbytes * 100 / FTHelper.Instance.AllBytes);
+                lblRate.Text = "进度:" + float.Parse((FTHelper.Instance.Downbytes * 100 / FTHelper.Instance.AllBytes).ToString()) + "%";
+                lblNum.Text = (FTHelper.Instance.Downbytes / 1024).ToString("n") + "KB/" + (FTHelper.Instance.AllBytes / 1024).ToString("n") + "KB";
+            }));
         }
 
         private void ProcessFrm_FormClosed(object sender, FormClosedEventArgs e)

@@ -117,7 +117,7 @@ namespace GarroVan.API
                     Comm.listClearList.Add(localitem);
                 }
             }
-            Application.Run(new UpdaterFrm());
+            Application.Run(new ProcessFrm());
             thread = null;
         }
         /// <summary>
