@@ -160,15 +160,8 @@ namespace GarroVan
         /// <returns>运行状态</returns>
         private bool IsLiveProcess(string processName)
         {
-            Process[] process = Process.GetProcesses();
-            foreach (Process item in process)
-            {
-                if (item.ProcessName == processName)
-                {
-                    return true;
-                }
-            }
-            return false;
+            //Mono 按需读取进程名,枚举中已退出的进程会抛出异常,故按名称查找
+            return Process.GetProcessesByName(processName).Length > 0;
         }
         /// <summary>
         /// 结束指定进程

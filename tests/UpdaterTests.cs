@@ -115,7 +115,7 @@ namespace GarroVan.Tests
         }
 
         [Test]
-        public void MandatoryUpdateInstallsChangedFilesAndDeletesObsoleteDlls()
+        public void MandatoryUpdateClosesMainProgramInstallsAndDeletesObsoleteDlls()
         {
             string remote = Serve("mandatory", 1, "a.dll=2", "b.dll=1", "c.dll=1");
             File.WriteAllBytes(served + "/mandatory/b.dll", RandomBytes(300000));
@@ -124,9 +124,15 @@ namespace GarroVan.Tests
             File.WriteAllText(Path.Combine(root, "old.dll"), "obsolete");
             File.WriteAllText(Path.Combine(root, "keep.txt"), "keep");
             File.WriteAllText(Path.Combine(root, "update.xml"), Xml("1.0", 0, remote, "a.dll=1", "c.dll=1", "old.dll=1", "keep.txt=1"));
+            string xml = served + "/mandatory/update.xml";
+            File.WriteAllText(xml, File.ReadAllText(xml).Replace("NoSuchApp", "GvMainApp"));
+            File.Copy("/bin/sleep", Path.Combine(root, "GvMainApp"));
+            Process main = Start(Path.Combine(root, "GvMainApp"), "120", root);
             RunUpdater();
+            Click("OK");
             Click("完成");
             Assert.AreEqual(0, WaitExit());
+            Assert.IsTrue(main.HasExited);
             foreach (string name in new[] { "a.dll", "b.dll", "update.xml" })
             {
                 CollectionAssert.AreEqual(File.ReadAllBytes(served + "/mandatory/" + name), File.ReadAllBytes(Path.Combine(root, name)), name);
