@@ -64,7 +64,19 @@ namespace GarroVan
                     lblFileName.Text = "正在下载：" + file.path;
                     lblstatus.Text="当前状态:正在下载" + i+" / "+Comm.listc.Count;
                 }));
-                FTHelper.Instance.Download(Comm.infoRemote.RemoteDir+file.path, Comm.root+"\\update\\");
+                try
+                {
+                    FTHelper.Instance.Download(Comm.infoRemote.RemoteDir+file.path, Comm.root+"\\update\\");
+                }
+                catch (Exception ex)
+                {
+                    //下载失败,不覆盖文件,退出
+                    this.Invoke(new MethodInvoker(() =>
+                    {
+                        MessageBox.Show("下载失败:" + ex.Message, "提示");
+                        Environment.Exit(0);
+                    }));
+                }
                 i++;
             }
             this.Invoke(new MethodInvoker(UpdateStep2));
@@ -85,6 +97,11 @@ namespace GarroVan
         {
             this.Invoke(new MethodInvoker(() =>
             {
+                //服务器未给出文件大小时不显示进度
+                if (FTHelper.Instance.AllBytes <= 0)
+                {
+                    return;
+                }
                 progressBar1.Value = Convert.ToInt32(FTHelper.Instance.Downbytes * 100 / FTHelper.Instance.AllBytes);
                 lblRate.Text = "进度:" + float.Parse((FTHelper.Instance.Downbytes * 100 / FTHelper.Instance.AllBytes).ToString()) + "%";
                 lblNum.Text = (FTHelper.Instance.Downbytes / 1024).ToString("n") + "KB/" + (FTHelper.Instance.AllBytes / 1024).ToString("n") + "KB";

@@ -144,6 +144,51 @@ namespace GarroVan.Tests
         }
 
         [Test]
+        public void FailedDownloadIsShownAndNothingIsInstalled()
+        {
+            string remote = Serve("failed", 1, "a.dll=2", "gone.dll=1");
+            File.Delete(served + "/failed/gone.dll");
+            File.WriteAllText(Path.Combine(root, "a.dll"), "old");
+            File.WriteAllText(Path.Combine(root, "update.xml"), Xml("1.0", 0, remote, "a.dll=1"));
+            RunUpdater();
+            Click("OK");
+            Assert.AreEqual(0, WaitExit());
+            Assert.AreEqual("old", File.ReadAllText(Path.Combine(root, "a.dll")));
+        }
+
+        [Test]
+        public void DownloadWithoutContentLengthInstalls()
+        {
+            TcpListener raw = new TcpListener(IPAddress.Loopback, 0);
+            raw.Start();
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    using (TcpClient client = raw.AcceptTcpClient())
+                    {
+                        NetworkStream stream = client.GetStream();
+                        StreamReader request = new StreamReader(stream);
+                        while (!string.IsNullOrEmpty(request.ReadLine()))
+                        {
+                        }
+                        byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\n\r\nnew a.dll");
+                        stream.Write(reply, 0, reply.Length);
+                    }
+                }
+            }) { IsBackground = true }.Start();
+            string remote = NewDir() + "/";
+            string rawUrl = "http://127.0.0.1:" + ((IPEndPoint)raw.LocalEndpoint).Port + "/";
+            File.WriteAllText(remote + "update.xml", Xml("2.0", 1, remote, "a.dll=2").Replace("<remotedir>" + remote, "<remotedir>" + rawUrl));
+            File.WriteAllText(Path.Combine(root, "update.xml"), Xml("1.0", 0, remote));
+            RunUpdater();
+            Click("完成");
+            Assert.AreEqual(0, WaitExit());
+            Assert.AreEqual("new a.dll", File.ReadAllText(Path.Combine(root, "a.dll")));
+            Directory.Delete(remote, true);
+        }
+
+        [Test]
         public void CancelConfirmedEndsBeforeInstall()
         {
             string remote = Serve("cancel", 1, "big.dll=1");
@@ -160,7 +205,7 @@ namespace GarroVan.Tests
         }
 
         [Test]
-        public void DownloadResumesPartialFileAndSkipsWholeFile()
+        public void DownloadResumesPartialFileSkipsWholeFileAndReplacesOtherSize()
         {
             Serve("resume", 0);
             byte[] data = RandomBytes(100000);
@@ -178,13 +223,17 @@ namespace GarroVan.Tests
             File.WriteAllBytes(dir + "b.dll", whole);
             FTHelper.Instance.Download(url + "resume/b.dll", dir);
             CollectionAssert.AreEqual(whole, File.ReadAllBytes(dir + "b.dll"));
+
+            File.WriteAllBytes(dir + "b.dll", part);
+            FTHelper.Instance.Download(url + "resume/b.dll", dir);
+            CollectionAssert.AreEqual(data, File.ReadAllBytes(dir + "b.dll"));
         }
 
         [Test]
-        public void DownloadOfUnservedUrlLeavesNoFile()
+        public void DownloadOfUnservedUrlThrowsAndLeavesNoFile()
         {
             string dir = Path.Combine(root, "update") + "/";
-            FTHelper.Instance.Download(url + "nothing/none.dll", dir);
+            Assert.Throws<WebException>(() => FTHelper.Instance.Download(url + "nothing/none.dll", dir));
             Assert.IsFalse(File.Exists(dir + "none.dll"));
         }
 

@@ -37,6 +37,7 @@ namespace GarroVan.API
 
             long zt=0;
             FileStream sW = null;
+            System.IO.Stream sR = null;
             if (File.Exists(dir + fileName))
             {
                 FileInfo fileinfo = new FileInfo(dir + fileName);
@@ -75,7 +76,7 @@ namespace GarroVan.API
                 {
                     myRequest.AddRange((int)zt);
                 }
-                System.IO.Stream sR = myRequest.GetResponse().GetResponseStream();
+                sR = myRequest.GetResponse().GetResponseStream();
                 this.Restbytes = myRequest.GetResponse().ContentLength;
                 byte[] btArray = new byte[512];
                 int contentSize = 0;
@@ -93,6 +94,8 @@ namespace GarroVan.API
                 sW.Close();
                 sR.Close();
                 FileInfo fi = new FileInfo(file_Path);
+                //大小不同的旧文件由新下载的替换
+                File.Delete(file_Path.Replace(".tmp!", ""));
                 fi.MoveTo(file_Path.Replace(".tmp!", ""));
                 Console.WriteLine("下载完成");
                 OnDownloadComplete(this, EventArgs.Empty);
@@ -100,6 +103,11 @@ namespace GarroVan.API
             catch (Exception)
             {
                 sW.Close();
+                if (sR != null)
+                {
+                    sR.Close();
+                }
+                throw;
             }
         }
 
