@@ -14,10 +14,10 @@ namespace GarroVan.API
         private Thread thread;
         public AutoCheckUpdate()
         {
-            thread = new Thread(AutoCheckUpdate1);
+            thread = new Thread(CheckUpdate);
             thread.Start();
         }
-        private void AutoCheckUpdate1()
+        private void CheckUpdate()
         {
             Comm.listc.Clear();
             Comm.listClearList.Clear();

@@ -35,7 +35,7 @@ namespace GarroVan.API
             OnPreDownload(this, EventArgs.Empty);
             //上次的字节数,用来断点续传
 
-            long zt=0;
+            long startPosition=0;
             FileStream sW = null;
             System.IO.Stream sR = null;
             if (File.Exists(dir + fileName))
@@ -51,9 +51,9 @@ namespace GarroVan.API
                 try
                 {
                         sW = File.OpenWrite(file_Path);
-                        zt = sW.Length;
-                    Downbytes = zt;
-                        sW.Seek(zt, SeekOrigin.Current);
+                        startPosition = sW.Length;
+                    Downbytes = startPosition;
+                        sW.Seek(startPosition, SeekOrigin.Current);
                     
                 }
                 catch
@@ -66,15 +66,15 @@ namespace GarroVan.API
             else
             {
                 sW = new FileStream(file_Path, FileMode.Create);
-                zt = 0;
+                startPosition = 0;
             }
             try
             {
                 HttpWebRequest myRequest = (HttpWebRequest)WebRequest.Create(url);
                 //断点续传核心，设置请求的起始位置
-                if (zt > 0)
+                if (startPosition > 0)
                 {
-                    myRequest.AddRange((int)zt);
+                    myRequest.AddRange((int)startPosition);
                 }
                 sR = myRequest.GetResponse().GetResponseStream();
                 this.Restbytes = myRequest.GetResponse().ContentLength;
