@@ -20,7 +20,7 @@ namespace GarroVan
         {
             Control.CheckForIllegalCrossThreadCalls = false;
             FTHelper.Instance.DownloadProcessing += new EventHandler(ft_DownloadProcessing);
-            FTHelper.Instance.DownloadComplete += new EventHandler(Instance_DownloadComplete); ;
+            FTHelper.Instance.DownloadComplete += new EventHandler(Instance_DownloadComplete);
             FTHelper.Instance.PreDownload += new EventHandler(Instance_PreDownload);
             threadUpdate = new Thread(new ThreadStart(StartDownLoad));
             threadUpdate.Start();
@@ -103,7 +103,7 @@ namespace GarroVan
                     return;
                 }
                 progressBar1.Value = Convert.ToInt32(FTHelper.Instance.Downbytes * 100 / FTHelper.Instance.AllBytes);
-                lblRate.Text = "进度:" + float.Parse((FTHelper.Instance.Downbytes * 100 / FTHelper.Instance.AllBytes).ToString()) + "%";
+                lblRate.Text = "进度:" + (FTHelper.Instance.Downbytes * 100 / FTHelper.Instance.AllBytes) + "%";
                 lblNum.Text = (FTHelper.Instance.Downbytes / 1024).ToString("n") + "KB/" + (FTHelper.Instance.AllBytes / 1024).ToString("n") + "KB";
             }));
         }
@@ -213,7 +213,7 @@ namespace GarroVan
             bool result = false;
             try
             {
-                FileStream fs = System.IO.File.OpenWrite(fileName);
+                FileStream fs = File.OpenWrite(fileName);
                 fs.Close();
             }
             catch

@@ -37,7 +37,7 @@ namespace GarroVan.API
 
             long startPosition=0;
             FileStream sW = null;
-            System.IO.Stream sR = null;
+            Stream sR = null;
             if (File.Exists(dir + fileName))
             {
                 FileInfo fileinfo = new FileInfo(dir + fileName);
@@ -74,7 +74,7 @@ namespace GarroVan.API
                 //断点续传核心，设置请求的起始位置
                 if (startPosition > 0)
                 {
-                    myRequest.AddRange((int)startPosition);
+                    myRequest.AddRange(startPosition);
                 }
                 sR = myRequest.GetResponse().GetResponseStream();
                 this.Restbytes = myRequest.GetResponse().ContentLength;
